@@ -11,13 +11,12 @@ namespace Telbeno.Zalsatia.WordRake
     public class VersionImplementation : IVersionInfo
     {
         /// <summary>
-        /// GetCallingAssembly is evaluated when the object is built, so these values depend on who
-        /// creates the instance, not on this assembly.
+        /// Read from this assembly, the add-in's, when the object is built by the engine's kernel.
         /// </summary>
-        private string _AddinVersion = FileVersionInfo.GetVersionInfo(Assembly.GetCallingAssembly().Location).FileVersion;
-        private string _AddinAssemblyName = Assembly.GetCallingAssembly().GetName().Name;
-        private int _AddinMajorVersion = FileVersionInfo.GetVersionInfo(Assembly.GetCallingAssembly().Location).FileMajorPart;
-        private string _DetailedVersionInfo =FileVersionInfo.GetVersionInfo(Assembly.GetCallingAssembly().Location).FileDescription;
+        private string _AddinVersion = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion;
+        private string _AddinAssemblyName = Assembly.GetExecutingAssembly().GetName().Name;
+        private int _AddinMajorVersion = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileMajorPart;
+        private string _DetailedVersionInfo =FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileDescription;
 
         /// <summary>
         /// Gets or sets the AddinVersion

@@ -86,10 +86,10 @@ namespace Telbeno.Zalsatia.WordRake
                     }
                     // Queued before ShowDialog; the modal loop runs the rake while the dialog is
                     // open, and the rake closes the dialog when it ends.
-                    UIThreadSynchronization.Dispatcher.BeginInvoke((Action)(() =>
+                    UIThreadSynchronization.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Render, (Action)(() =>
                     {
                         ProcessRake(progressForm, rake);
-                    }), System.Windows.Threading.DispatcherPriority.Render, new object[] { });
+                    }));
                     progressForm.Argument = rake;
                     progressForm.ShowDialog();
 
