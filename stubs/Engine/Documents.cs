@@ -129,8 +129,8 @@ namespace WordRake.Core.Documents
             {
                 return;
             }
-            _pending.Remove(suggestion);
             _document.Range(suggestion.Start, suggestion.End).Text = suggestion.Replacement;
+            _pending.Remove(suggestion);
             int shift = suggestion.Replacement.Length - (suggestion.End - suggestion.Start);
             foreach (Suggestion later in _pending.Where(s => s.Start >= suggestion.End))
             {
