@@ -182,9 +182,8 @@ namespace Telbeno.Zalsatia.WordRake
 
                 if (e.Error != null)
                 {
-                    // Logs the inner exception only; if the error has none, null is passed to the
-                    // logger.
-                    AddInTrace.WriteException(e.Error.InnerException);
+                    // Logs the inner exception, or the error itself when it has none.
+                    AddInTrace.WriteException(e.Error.InnerException ?? e.Error);
                 }
 
                 if (e.Cancelled == true)
@@ -300,9 +299,7 @@ namespace Telbeno.Zalsatia.WordRake
                 IRakeService rs = service.GetRakeServiceForContext(doc);
                 rs.RejectAll();
 
-                // Checks the selection of the document stored by the last PerformRake, not of the
-                // doc argument.
-                if (this._doc.ActiveWindow.Selection != null && this._doc.ActiveWindow.Selection.Text.Length > 1)
+                if (doc.ActiveWindow.Selection != null && doc.ActiveWindow.Selection.Text.Length > 1)
                 {
                     object unit = Missing.Value; ;
                     object count = Missing.Value; ;

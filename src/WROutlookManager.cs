@@ -100,12 +100,12 @@ namespace Telbeno.Zalsatia.WordRake
             {
 
                 IRakeOperation operation = state as IRakeOperation;
-                // If Advance throws, the exception is only logged, continueRake keeps its previous
-                // value, and the loop carries on.
+                // If Advance throws, the exception is logged and the loop stops.
                 continueRake = operation.Advance();                
             }
             catch (Exception ex)
             {
+                continueRake = false;
                 AddInTrace.WriteException(ex);
             }
         }
@@ -127,7 +127,7 @@ namespace Telbeno.Zalsatia.WordRake
 
                 if (e.Error != null)
                 {
-                    AddInTrace.WriteException(e.Error.InnerException);
+                    AddInTrace.WriteException(e.Error.InnerException ?? e.Error);
                 }
 
                 if (e.Cancelled == true)

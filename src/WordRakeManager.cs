@@ -34,8 +34,7 @@ namespace Telbeno.Zalsatia.WordRake
         }
 
         /// <summary>
-        /// Set only by PerformRake; RejectAll reads this field, not its doc argument, so it needs a
-        /// rake to have run first.
+        /// Set only by PerformRake, to the document last raked.
         /// </summary>
         private Document _doc { get; set; }
 
@@ -134,8 +133,8 @@ namespace Telbeno.Zalsatia.WordRake
                 {
                     doc.Application.UserName = Environment.UserName;
                     // The first two letters of the Windows user name become the initials; a
-                    // one-letter name makes Substring throw, which the catch below logs.
-                    doc.Application.UserInitials = Environment.UserName.Substring(0, 2).ToUpperInvariant();
+                    // one-letter name gives a one-letter initial.
+                    doc.Application.UserInitials = Environment.UserName.Substring(0, Math.Min(2, Environment.UserName.Length)).ToUpperInvariant();
                 }
             }
             catch (Exception ex)
@@ -327,7 +326,7 @@ namespace Telbeno.Zalsatia.WordRake
             IRakeService rakeService = services.GetRakeServiceForContext(doc);
             rakeService.RejectAll();
             // Only collapses a selection longer than one character.
-            if (_doc.ActiveWindow.Selection != null && _doc.ActiveWindow.Selection.Text.Length > 1)
+            if (doc.ActiveWindow.Selection != null && doc.ActiveWindow.Selection.Text.Length > 1)
             {
                doc.Content.Application.Selection.Move();
             }

@@ -48,7 +48,7 @@ namespace Telbeno.Zalsatia.WordRake.Tests
                 doc.Application.UserName = "WordRake";
                 Assert.False(_manager.PerformRake(doc));
                 Assert.Equal(Environment.UserName, doc.Application.UserName);
-                Assert.Equal(Environment.UserName.Substring(0, 2).ToUpperInvariant(), doc.Application.UserInitials);
+                Assert.Equal(new string(Environment.UserName.Take(2).ToArray()).ToUpperInvariant(), doc.Application.UserInitials);
 
                 var named = new Document(Wordy);
                 named.Application.UserName = "Ann Lee";
@@ -115,6 +115,14 @@ namespace Telbeno.Zalsatia.WordRake.Tests
                 _manager.CloseRake(doc);
                 Assert.False(_manager.HasPendingSuggestion(doc));
                 Assert.Equal(Wordy, doc.Content.Text);
+
+                // Each document's own selection decides, not that of the document last raked.
+                var other = new Document(Wordy);
+                _manager.PerformRake(other);
+                _manager.PerformRake(doc);
+                _manager.RejectAll(doc);
+                _manager.RejectAll(other);
+                Assert.Equal(string.Empty, other.ActiveWindow.Selection.Text);
             });
         }
 
