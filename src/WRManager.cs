@@ -97,7 +97,6 @@ namespace Telbeno.Zalsatia.WordRake
 
                         progressBar.Argument = rakeOperation;
                         progressBar.ShowDialog();
-                        bool result = progressBar.ScreenResult;
                     }
                 }
             }

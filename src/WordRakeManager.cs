@@ -127,7 +127,6 @@ namespace Telbeno.Zalsatia.WordRake
                         TelbenoConfiguration.TelbenoConfigurationInstance.BrandName, CustomMessageButtons.OK);
                 }
                 var userName = doc.Application.UserName;
-                var userIntials = doc.Application.UserInitials;
                 // Resets the Office user identity when it is empty or set to "WordRake".
                 if (string.IsNullOrEmpty(userName) || (userName == "WordRake"))
                 {
