@@ -5,8 +5,7 @@ using WordRake.Core.Addin;
 namespace Telbeno.Zalsatia.WordRake
 {
     /// <summary>
-    /// Version details read from the assembly file of whatever calls into this code, for the
-    /// editing engine.
+    /// Version details read from the add-in's assembly file, for the editing engine.
     /// </summary>
     public class VersionImplementation : IVersionInfo
     {
